@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using dorvaFen.Adapter.Common.Interfaces;
+
+namespace dorvaFen.Adapter.Comms
+{
+    /// <summary>
+    /// Reads the certificates from a folder: entity-{entityId}.pfx for each entity, and dorvafen-{identifier}.pfx for
+    /// each Dorvafen encryption certificate, all with one password.
+    /// </summary>
+    public class CertificateProvider : ICertificateProvider
+    {
+        readonly string _folder;
+        readonly string _password;
+        readonly string _defaultIdentifier;
+
+        public CertificateProvider(string folder, string password, string defaultIdentifier)
+        {
+            _folder = folder;
+            _password = password;
+            _defaultIdentifier = defaultIdentifier;
+        }
+
+        public X509Certificate2 GetEntityCertificate(string entityId)
+        {
+            var file = Path.Combine(_folder, "entity-" + entityId + ".pfx");
+            return File.Exists(file) ? new X509Certificate2(file, _password) : null;
+        }
+
+        public CertificateInfo GetDefaultEncryptionCertificate()
+        {
+            return GetSupportedEncrytionCertificates().FirstOrDefault(c => c.Identifier == _defaultIdentifier);
+        }
+
+        public List<CertificateInfo> GetSupportedEncrytionCertificates()
+        {
+            return Directory.GetFiles(_folder, "dorvafen-*.pfx")
+                .Select(file => new CertificateInfo { Identifier = Path.GetFileNameWithoutExtension(file).Substring("dorvafen-".Length), Certificate = new X509Certificate2(file, _password) })
+                .ToList();
+        }
+    }
+}
