@@ -1,6 +1,10 @@
 using System.Configuration;
 using System.Xml;
 using dorvaFen.Adapter.Comms;
+using Xunit;
+
+// The tests share the stand-in's port: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CertAssistService.Tests
 {

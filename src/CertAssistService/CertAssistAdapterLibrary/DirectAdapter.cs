@@ -19,6 +19,7 @@ namespace dorvaFen.Adapter.Comms
         ChannelFactory<IInterfaceService> _serviceFactory;
         IInterfaceService _serviceChannel;
         ICertificateProvider _certProvider;
+        string _bindingName;
         string _entityId;
         string _healthId;
         private readonly bool _useKeepAlive;
@@ -30,6 +31,7 @@ namespace dorvaFen.Adapter.Comms
             _entityId = entityId;
             _healthId = healthId;
             _useKeepAlive = useKeepAlive;
+            _bindingName = bindingName;
             _serviceFactory = CommsFactory.CreateFactory<IInterfaceService>(bindingName, cs.GetEntityCertificate(_entityId));
         }
 
@@ -178,6 +180,7 @@ namespace dorvaFen.Adapter.Comms
                 if (icomm.State != CommunicationState.Opened)
                 {
                     icomm.Abort();
+                    RenewFactory();
                     _serviceChannel = _serviceFactory.CreateChannel();
                     LogHelper.WriteInfo("ServiceChannel not in correct state.  Aborted and Re-aquired");               
                 }
@@ -193,6 +196,7 @@ namespace dorvaFen.Adapter.Comms
                     if (useAbort)
                     {
                         ((IClientChannel)_serviceChannel).Abort();
+                        RenewFactory();
                         _serviceChannel = null;
                     }
                     else if(!_useKeepAlive)
@@ -217,6 +221,7 @@ namespace dorvaFen.Adapter.Comms
                 lock (_channelLock)
                 {
                     ((IClientChannel)_serviceChannel).Abort();
+                    RenewFactory();
                     _serviceChannel = null;
                 }
             }
@@ -224,6 +229,14 @@ namespace dorvaFen.Adapter.Comms
             {
                 LogHelper.WriteException(ex, "Error on ResetConnection");
             }
+        }
+
+        /// <summary>
+        /// Under Mono, aborting a channel disposes its factory's inner channel factory: later channels need a new factory.
+        /// </summary>
+        void RenewFactory()
+        {
+            _serviceFactory = CommsFactory.CreateFactory<IInterfaceService>(_bindingName, _certProvider.GetEntityCertificate(_entityId));
         }
 
         private void LogOperationComplete(string entityId, string operation, string messageType = "NA")
