@@ -29,8 +29,7 @@ namespace DorvafenGateway
 
     public class DorvafenGatewayStub : IInterfaceService, IUpdateService
     {
-        static readonly CertificateProvider Certificates = new CertificateProvider(ConfigurationManager.AppSettings["CertificateFolder"],
-            ConfigurationManager.AppSettings["CertificatePassword"], ConfigurationManager.AppSettings["DefaultEncryptionCertificate"]);
+        static readonly CertificateProvider Certificates = new CertificateProvider();
 
         public PingResult[] Ping()
         {

@@ -18,7 +18,7 @@ namespace CertAssistService.Tests
         ServiceHost _gateway = OpenGateway();
         readonly DirectAdapter _adapter = Sample.Adapter();
 
-        static ServiceHost OpenGateway()
+        internal static ServiceHost OpenGateway()
         {
             var host = new ServiceHost(typeof(DorvafenGatewayStub));
             host.Open();
@@ -86,7 +86,7 @@ namespace CertAssistService.Tests
             Assert.Equal("hello", client.Echo("hello"));
             Assert.True(client.UpdateAvailable("", Sample.EntityId, "0.9", AutoUpdateType.Adapter).HasUpdate);
             Assert.False(client.UpdateAvailable("", Sample.EntityId, "1.0.0.0", AutoUpdateType.Adapter).HasUpdate);
-            var current = Sample.Certificates().GetDefaultEncryptionCertificate().Certificate.Thumbprint;
+            var current = new CertificateProvider().GetDefaultEncryptionCertificate().Certificate.Thumbprint;
             Assert.False(client.DorvafenCertificateUpdateAvailable(current).HasUpdate);
             Assert.True(client.DorvafenCertificateUpdateAvailable("0000").HasUpdate);
             client.Close();

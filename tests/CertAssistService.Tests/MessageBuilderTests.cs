@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Dorvafen.ScriptExchange.DataContracts;
 using dorvaFen.Adapter.Common;
 using dorvaFen.Adapter.Common.Helpers;
+using dorvaFen.Adapter.Comms;
 using dorvaFen.Adapter.Comms.Helpers;
 using Xunit;
 
@@ -50,7 +51,7 @@ namespace CertAssistService.Tests
         public void PrepareMessageForSend_RemapsPatientTagsAndEncrypts()
         {
             string scid;
-            var certificates = Sample.Certificates();
+            var certificates = new CertificateProvider();
             var message = MessageBuilder.PrepareMessageForSend(Sample.Load(Sample.Prescription(_scid)), "DORVAFEN001", Guid.Empty, Sample.EntityId, Sample.HealthId, "DEST1", certificates, out scid);
             Assert.DoesNotContain(_scid, message.Payload);
 

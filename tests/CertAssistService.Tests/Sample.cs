@@ -1,4 +1,3 @@
-using System.Configuration;
 using System.Xml;
 using dorvaFen.Adapter.Comms;
 using Xunit;
@@ -13,15 +12,9 @@ namespace CertAssistService.Tests
         public const string EntityId = "ENT01";
         public const string HealthId = "1";
 
-        public static CertificateProvider Certificates()
-        {
-            var settings = ConfigurationManager.AppSettings;
-            return new CertificateProvider(settings["CertificateFolder"], settings["CertificatePassword"], settings["DefaultEncryptionCertificate"]);
-        }
-
         public static DirectAdapter Adapter()
         {
-            return new DirectAdapter("InterfaceService", Certificates(), EntityId, HealthId);
+            return new DirectAdapter("InterfaceService", new CertificateProvider(), EntityId, HealthId);
         }
 
         public static string Prescription(string scid)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
@@ -7,8 +8,9 @@ using dorvaFen.Adapter.Common.Interfaces;
 namespace dorvaFen.Adapter.Comms
 {
     /// <summary>
-    /// Reads the certificates from a folder: entity-{entityId}.pfx for each entity, and dorvafen-{identifier}.pfx for
-    /// each Dorvafen encryption certificate, all with one password.
+    /// Reads the certificates from the folder that appSettings' CertificateFolder names: entity-{entityId}.pfx for each
+    /// entity and dorvafen-{identifier}.pfx for each Dorvafen encryption certificate, all with the password
+    /// CertificatePassword. DefaultEncryptionCertificate is the identifier of the default one.
     /// </summary>
     public class CertificateProvider : ICertificateProvider
     {
@@ -16,11 +18,12 @@ namespace dorvaFen.Adapter.Comms
         readonly string _password;
         readonly string _defaultIdentifier;
 
-        public CertificateProvider(string folder, string password, string defaultIdentifier)
+        public CertificateProvider()
         {
-            _folder = folder;
-            _password = password;
-            _defaultIdentifier = defaultIdentifier;
+            var settings = ConfigurationManager.AppSettings;
+            _folder = settings["CertificateFolder"];
+            _password = settings["CertificatePassword"];
+            _defaultIdentifier = settings["DefaultEncryptionCertificate"];
         }
 
         public X509Certificate2 GetEntityCertificate(string entityId)
