@@ -11,11 +11,11 @@ using Xunit;
 namespace CertAssistService.Tests
 {
     /// <summary>
-    /// The outbound service as Program joins it, against the stand-in.
+    /// The outbound and the store-and-forward services as Program joins them, against the stand-in.
     /// </summary>
     public class ServiceTests : IDisposable
     {
-        readonly ServiceHost _gateway = GatewayTests.OpenGateway();
+        ServiceHost _gateway = GatewayTests.OpenGateway();
         readonly AdapterOutboundService _service = Program.CreateOutboundService();
 
         public void Dispose()
@@ -77,6 +77,42 @@ namespace CertAssistService.Tests
             Assert.Equal(new[] { "Adapter - ENT02", "Dorvafen Gateway" }, _service.PingWithSenderId("ENT02").Select(p => p.Name));
             Assert.Equal("Adapter - ENT01", _service.Ping()[0].Name);
             Assert.Equal("1.0.0.0", _service.GetAdapterVersion().Version);
+        }
+    
+        StoreAndForward EmptyStore()
+        {
+            if (Directory.Exists("store"))
+                Directory.Delete("store", true);
+            return new StoreAndForward(_service, Sample.EntityId);
+        }
+
+        [Fact]
+        public void StoredMessage_WaitsWhileTheGatewayIsDown_ThenIsForwarded()
+        {
+            var store = EmptyStore();
+            var scid = _service.GenerateSCID();
+            _gateway.Close();
+            store.StoreMessage(new DorvafenAdapterMessage { Payload = Sample.Prescription(scid) }, "DORVAFEN001", "", "DEST1");
+            Program.ForwardStoredMessages(store, Sample.EntityId);
+            Assert.True(store.IsMessagesToForward());
+            Assert.Contains("\tStored\t" + scid, File.ReadAllText("store/logs/activity.log"));
+
+            _gateway = GatewayTests.OpenGateway();
+            Program.ForwardStoredMessages(store, Sample.EntityId);
+            Assert.Empty(Directory.GetFiles(store.GetMessageStorePath()));
+            Assert.Contains("\tSendCompleted\t" + scid, File.ReadAllText("store/logs/activity.log"));
+        }
+
+        [Fact]
+        public void StoredMessage_ThatTheGatewayRefuses_MovesToTheErrorStore()
+        {
+            var store = EmptyStore();
+            store.StoreMessage(new DorvafenAdapterMessage { Payload = "<ePrescription />" }, "DORVAFEN010", "", "DEST1");
+            Program.ForwardStoredMessages(store, Sample.EntityId);
+            Assert.False(store.IsMessagesToForward());
+            Assert.Single(Directory.GetFiles(store.GetErrorStorePath()));
+            Assert.Contains("\tSendFailed\t", File.ReadAllText("store/logs/activity.log"));
+            Assert.Contains("G0003: The message has no SCID.", File.ReadAllText("store/logs/activity.log"));
         }
     }
 }

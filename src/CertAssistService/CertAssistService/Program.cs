@@ -1,6 +1,8 @@
+using System;
 using System.Configuration;
 using System.ServiceModel;
 using System.Threading;
+using Dorvafen.ScriptExchangeAdapter;
 using dorvaFen.Adapter.Common.Helpers;
 using dorvaFen.Adapter.Comms;
 
@@ -17,12 +19,37 @@ namespace CertAssistService
             return new AdapterOutboundService("InterfaceService", new CertificateProvider(), settings["EntityId"], settings["HealthIdCode"]);
         }
 
+        /// <summary>
+        /// One tick of the forwarding timer: forwards the stored messages when some wait and the gateway is available.
+        /// </summary>
+        public static void ForwardStoredMessages(IStoreAndForward storeAndForward, string senderNo)
+        {
+            if (storeAndForward.IsMessagesToForward() && storeAndForward.IsDorvafenGatewayAvailable(senderNo))
+                storeAndForward.ForwardMessages();
+        }
+
         static void Main()
         {
-            var host = new ServiceHost(CreateOutboundService());
-            host.Open();
-            LogHelper.WriteInfo("CertAssistService listening on " + host.Description.Endpoints[0].Address);
-            Thread.Sleep(Timeout.Infinite);
+            var entityId = ConfigurationManager.AppSettings["EntityId"];
+            var outbound = CreateOutboundService();
+            var storeAndForward = new StoreAndForward(outbound, entityId);
+            foreach (var host in new[] { new ServiceHost(outbound), new ServiceHost(storeAndForward) })
+            {
+                host.Open();
+                LogHelper.WriteInfo("CertAssistService listening on " + host.Description.Endpoints[0].Address);
+            }
+            while (true)
+            {
+                Thread.Sleep(storeAndForward.IntervalInSeconds * 1000);
+                try
+                {
+                    ForwardStoredMessages(storeAndForward, entityId);
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteException(ex, "Forwarding the stored messages failed.");
+                }
+            }
         }
     }
 }
