@@ -89,6 +89,8 @@ namespace CertAssistService.Tests
             var current = new CertificateProvider().GetDefaultEncryptionCertificate().Certificate.Thumbprint;
             Assert.False(client.DorvafenCertificateUpdateAvailable(current).HasUpdate);
             Assert.True(client.DorvafenCertificateUpdateAvailable("0000").HasUpdate);
+            client.LogMessage(current, Sample.EntityId, "Tests", "hello", 1);
+            client.LogUpdateAttempt(current, Sample.EntityId, AutoUpdateType.Adapter, 0);
             client.Close();
         }
     }
