@@ -53,8 +53,7 @@ namespace dorvaFen.Adapter.Comms
             scid.Append(_healthId);
             scid.Append(_entityId);
             scid.Append(MessageBuilder.GenerateRandomSequence());
-            var chars = scid.ToString().ToCharArray();
-            scid.Append(MessageBuilder.GetCheckSum(chars));
+            scid.Append(MessageBuilder.GetCheckSum(scid.ToString().ToCharArray()));
             return scid.ToString();
         }
 
@@ -83,7 +82,7 @@ namespace dorvaFen.Adapter.Comms
                 if (!tryHarder)
                 {
                     LogOperationInfo(entityId, "Ping", "MessageSecurityException detected... trying harder one more time...");
-                    return (Ping(entityId, true || tryHarder));
+                    return Ping(entityId, true);
                 }
                 LogOperationInfo(entityId, "Ping", "MessageSecurityException detected... already tried harder.  bailing out...");
                 throw;
