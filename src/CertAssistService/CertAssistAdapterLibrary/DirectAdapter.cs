@@ -66,7 +66,7 @@ namespace dorvaFen.Adapter.Comms
             {
                 lock (_channelLock)
                 {
-                    AquireChannel();
+                    AcquireChannel();
                     ret.AddRange(_serviceChannel.Ping());
                 }
                 ReleaseChannel();
@@ -127,7 +127,7 @@ namespace dorvaFen.Adapter.Comms
                 OperationResult result;
                 lock (_channelLock)
                 {
-                    AquireChannel();
+                    AcquireChannel();
                     result = _serviceChannel.AdapterVersionAudit(_entityId, adapterVersion);
                 }
                 if (result.Status != OperationResultType.Success)
@@ -148,7 +148,7 @@ namespace dorvaFen.Adapter.Comms
                 DorvafenAdapterMessage response;
                 lock (_channelLock)
                 {
-                    AquireChannel();
+                    AcquireChannel();
                     response = _serviceChannel.ReceiveDorvafenMessage(assembledMessage);
                 }
                 MessageBuilder.ProcessGatewayResponse(assembledMessage,_certProvider, ref response);
@@ -166,7 +166,7 @@ namespace dorvaFen.Adapter.Comms
         }
 
 
-        void AquireChannel()
+        void AcquireChannel()
         {
             if (_serviceChannel == null)
             {
