@@ -22,10 +22,10 @@ namespace dorvaFen.Adapter.Comms.Helpers
     {
 
         private const string UniqueNumberCharacterList = "BCDFGHJKMNPQRTVWXY1234567890";
-        private const string UniqueNumberSize = "11";
-        private const string ChecksumPrimeNumber = "11";
+        private const int UniqueNumberSize = 11;
+        private const int ChecksumPrimeNumber = 11;
         private const string CheckSumValue10 = "A";
-        private const string SCIDSize = "18";
+        private const int SCIDSize = 18;
 
         public static XmlDocument AssembleMessage(Object message, string messagetype)
         {
@@ -229,7 +229,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
             }
 
             // check the length 18
-            if (scid.Length != Convert.ToInt32(SCIDSize))
+            if (scid.Length != SCIDSize)
             {
                 validationErrors.Add(new OperationError(ErrorCodes.E99013, ErrorMessages.E99013));
                 status = false;
@@ -269,7 +269,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
 
             }
 
-            sumOfSCID = sumOfSCID % (int.Parse(ChecksumPrimeNumber));
+            sumOfSCID = sumOfSCID % ChecksumPrimeNumber;
 
             if (sumOfSCID > 9)
                 returnvalue = CheckSumValue10;
@@ -285,8 +285,6 @@ namespace dorvaFen.Adapter.Comms.Helpers
 
             StringBuilder builder = new StringBuilder();
 
-            int iRetValue = Convert.ToInt32(UniqueNumberSize);
-
             char[] charArray = UniqueNumberCharacterList.ToCharArray();
 
             using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
@@ -294,7 +292,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
                 byte[] randomByte = new byte[1];
                 int limit = 256 - (256 % charArray.Length);
 
-                for (int i = 0; i < iRetValue; i++)
+                for (int i = 0; i < UniqueNumberSize; i++)
                 {
                     //Pick random byte index from the string
                     do
