@@ -182,7 +182,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
                 XmlNodeList errornodelist = resultnode.SelectNodes(@".//*[local-name()='OperationError']");
 
                 String errorcode = ErrorCodes.E99017;
-                String descri = ErrorMessages.E99017;
+                String description = ErrorMessages.E99017;
 
                 StringBuilder allerrors = new StringBuilder();
                 if (errornodelist != null)
@@ -194,12 +194,12 @@ namespace dorvaFen.Adapter.Comms.Helpers
                     try
                     {
                         errorcode = errornodelist[0].ChildNodes[0].InnerText;
-                        descri = errornodelist[0].ChildNodes[1].InnerText;
+                        description = errornodelist[0].ChildNodes[1].InnerText;
                     }
                     catch (Exception) { }
                 }
 
-                ServiceFault erxfault = new ServiceFault(errorcode, descri, allerrors.ToString(), ServiceName.Adapter.ToString());
+                ServiceFault erxfault = new ServiceFault(errorcode, description, allerrors.ToString(), ServiceName.Adapter.ToString());
                 throw new FaultException<ServiceFault>(erxfault, erxfault.Detail);
             }
         }
