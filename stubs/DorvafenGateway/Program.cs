@@ -53,7 +53,7 @@ namespace DorvafenGateway
             {
                 var payload = new XmlDocument();
                 payload.LoadXml(requestMessage.Payload);
-                scid = EncryptionHelper.DecryptMessage(payload, Certificates.GetSupportedEncrytionCertificates()).SelectSingleNode("//*[local-name()='SCID']");
+                scid = EncryptionHelper.DecryptMessage(payload, Certificates.GetSupportedEncryptionCertificates()).SelectSingleNode("//*[local-name()='SCID']");
             }
             catch (Exception ex)
             {

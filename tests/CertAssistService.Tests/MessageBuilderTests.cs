@@ -55,7 +55,7 @@ namespace CertAssistService.Tests
             var message = MessageBuilder.PrepareMessageForSend(Sample.Load(Sample.Prescription(_scid)), "DORVAFEN001", Guid.Empty, Sample.EntityId, Sample.HealthId, "DEST1", certificates, out scid);
             Assert.DoesNotContain(_scid, message.Payload);
 
-            var sent = EncryptionHelper.DecryptMessage(Sample.Load(message.Payload), certificates.GetSupportedEncrytionCertificates());
+            var sent = EncryptionHelper.DecryptMessage(Sample.Load(message.Payload), certificates.GetSupportedEncryptionCertificates());
             Assert.Equal(_scid, scid);
             Assert.Equal(_scid, sent.SelectSingleNode("//SCID").InnerText);
             Assert.Equal("8003608166690503", sent.SelectSingleNode("//Tags/Tag[Key='PatientIHI']/Value").InnerText);

@@ -34,10 +34,10 @@ namespace dorvaFen.Adapter.Comms
 
         public CertificateInfo GetDefaultEncryptionCertificate()
         {
-            return GetSupportedEncrytionCertificates().FirstOrDefault(c => c.Identifier == _defaultIdentifier);
+            return GetSupportedEncryptionCertificates().FirstOrDefault(c => c.Identifier == _defaultIdentifier);
         }
 
-        public List<CertificateInfo> GetSupportedEncrytionCertificates()
+        public List<CertificateInfo> GetSupportedEncryptionCertificates()
         {
             return Directory.GetFiles(_folder, "dorvafen-*.pfx")
                 .Select(file => new CertificateInfo { Identifier = Path.GetFileNameWithoutExtension(file).Substring("dorvafen-".Length), Certificate = new X509Certificate2(file, _password) })

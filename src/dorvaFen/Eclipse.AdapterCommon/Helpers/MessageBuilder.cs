@@ -173,7 +173,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
 
             if (operationresult == OperationResultType.Success.ToString())
             {
-                resultdoc = EncryptionHelper.DecryptMessage(resultdoc, certProvider.GetSupportedEncrytionCertificates());
+                resultdoc = EncryptionHelper.DecryptMessage(resultdoc, certProvider.GetSupportedEncryptionCertificates());
                 result.Payload = resultdoc.OuterXml;
             }
 

@@ -7,7 +7,7 @@ namespace dorvaFen.Adapter.Common.Interfaces
     {
         X509Certificate2 GetEntityCertificate(string entityId);
         CertificateInfo GetDefaultEncryptionCertificate();
-        List<CertificateInfo> GetSupportedEncrytionCertificates();
+        List<CertificateInfo> GetSupportedEncryptionCertificates();
     }
 
     public class CertificateInfo
