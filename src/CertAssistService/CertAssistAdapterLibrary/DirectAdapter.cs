@@ -25,14 +25,14 @@ namespace dorvaFen.Adapter.Comms
         private readonly bool _useKeepAlive;
         readonly Object _channelLock = new Object();
 
-        public DirectAdapter(string bindingName, ICertificateProvider cs,  string entityId, string healthId, bool useKeepAlive = true)
+        public DirectAdapter(string bindingName, ICertificateProvider certProvider,  string entityId, string healthId, bool useKeepAlive = true)
         {
-            _certProvider = cs;
+            _certProvider = certProvider;
             _entityId = entityId;
             _healthId = healthId;
             _useKeepAlive = useKeepAlive;
             _bindingName = bindingName;
-            _serviceFactory = CommsFactory.CreateFactory<IInterfaceService>(bindingName, cs.GetEntityCertificate(_entityId));
+            _serviceFactory = CommsFactory.CreateFactory<IInterfaceService>(bindingName, certProvider.GetEntityCertificate(_entityId));
         }
 
         public string EntityId
