@@ -100,21 +100,21 @@ namespace dorvaFen.Adapter.Comms
         public DorvafenAdapterMessage SendDorvafenMessage(XmlDocument assembledMessage, string messageType, Guid conversationId, string destinationId)
         {
             DorvafenAdapterMessage encryptedMessage = null;
-            var fromRoutingId = "?";
+            var scid = "?";
             try
             {
                 LogOperationStarting(_entityId, "SendDorvafenMessage", messageType);
 
-                encryptedMessage = MessageBuilder.PrepareMessageForSend(assembledMessage, messageType, conversationId, _entityId, _healthId, destinationId, _certProvider, out fromRoutingId);
+                encryptedMessage = MessageBuilder.PrepareMessageForSend(assembledMessage, messageType, conversationId, _entityId, _healthId, destinationId, _certProvider, out scid);
                 var receipt = DoMessageSend(encryptedMessage);
 
-                LogOperationComplete(_entityId, "SendDorvafenMessage " + fromRoutingId, messageType);
+                LogOperationComplete(_entityId, "SendDorvafenMessage " + scid, messageType);
                 
                 return receipt;
             }
             catch
             {
-                LogOperationFailed(_entityId, "SendDorvafenMessage " + fromRoutingId, messageType);
+                LogOperationFailed(_entityId, "SendDorvafenMessage " + scid, messageType);
                 
                 throw;
             }
